@@ -1,0 +1,63 @@
+using UnityEngine;
+
+public class DropObject : MonoBehaviour {
+
+
+    [System.Serializable]
+    public enum ObjType {HP_PACK_30,HP_PACK_100,AMMO_PISTOL,AMMO_SHOTGUN,AMMO_AUTO}
+    public ObjType objType;
+
+    void Start()
+    {
+      // Counts toward the AddAmmo.drops cap. OnDisable undoes it, including on Destroy.
+      AddAmmo.drops++;
+    }
+
+   void OnTriggerEnter(Collider coll)
+   {
+       if (coll.tag == "Player")
+       {
+           if (objType==ObjType.HP_PACK_30)
+           {
+               // Health is a 0..1 fraction, so this adds 30 points and is capped at full.
+               gfPlayer.Instance.health += 0.3f;
+               if (gfPlayer.Instance.health>1)
+               {
+                   gfPlayer.Instance.health = 1;
+               }
+           }
+
+           if (objType == ObjType.HP_PACK_100)
+           {
+               gfPlayer.Instance.health = 1;               
+           }
+           
+               // These amounts equal the magazine sizes in GameController.UpdateAmmoText: pistol
+               // 10, gun 8, auto 30.
+               if (objType == ObjType.AMMO_PISTOL)
+               {
+                   gfPlayer.Instance.AMMO_PISTOL += 10;
+               }
+               if (objType == ObjType.AMMO_SHOTGUN)
+               {                   
+                   // The shotgun pack fills AMMO_GUN.
+                   gfPlayer.Instance.AMMO_GUN += 8;
+               }
+               if (objType == ObjType.AMMO_AUTO)
+               {
+                   gfPlayer.Instance.AMMO_AUTO += 30;
+               }
+               gfPlayer.Instance.UpdateAMMO();
+
+           gfPlayer.Instance.UpdGUI();
+
+           gfPlayer.Instance.sndITEMS.Play();
+           Destroy(this.gameObject);
+       }
+   }
+
+    void OnDisable()
+    {
+        AddAmmo.drops--;
+    }
+}

@@ -52,7 +52,7 @@ public class AddAmmo : MonoBehaviour
     bool Check(Vector3 newPos)
     {
         // Pickups only appear more than 40 units from the local player.
-        if (Vector3.Distance(newPos, gfPlayer.Instance.transform.position) > 40)
+        if (Vector3.Distance(newPos, PhotonPController.Instance.transform.position) > 40)
         {
             return true;
         }

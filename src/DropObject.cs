@@ -20,38 +20,38 @@ public class DropObject : MonoBehaviour {
            if (objType==ObjType.HP_PACK_30)
            {
                // Health is a 0..1 fraction, so this adds 30 points and is capped at full.
-               gfPlayer.Instance.health += 0.3f;
-               if (gfPlayer.Instance.health>1)
+               PhotonPController.Instance.health += 0.3f;
+               if (PhotonPController.Instance.health>1)
                {
-                   gfPlayer.Instance.health = 1;
+                   PhotonPController.Instance.health = 1;
                }
            }
 
            if (objType == ObjType.HP_PACK_100)
            {
-               gfPlayer.Instance.health = 1;               
+               PhotonPController.Instance.health = 1;               
            }
            
                // These amounts equal the magazine sizes in GameController.UpdateAmmoText: pistol
                // 10, gun 8, auto 30.
                if (objType == ObjType.AMMO_PISTOL)
                {
-                   gfPlayer.Instance.AMMO_PISTOL += 10;
+                   PhotonPController.Instance.AMMO_PISTOL += 10;
                }
                if (objType == ObjType.AMMO_SHOTGUN)
                {                   
                    // The shotgun pack fills AMMO_GUN.
-                   gfPlayer.Instance.AMMO_GUN += 8;
+                   PhotonPController.Instance.AMMO_GUN += 8;
                }
                if (objType == ObjType.AMMO_AUTO)
                {
-                   gfPlayer.Instance.AMMO_AUTO += 30;
+                   PhotonPController.Instance.AMMO_AUTO += 30;
                }
-               gfPlayer.Instance.UpdateAMMO();
+               PhotonPController.Instance.UpdateAMMO();
 
-           gfPlayer.Instance.UpdGUI();
+           PhotonPController.Instance.UpdGUI();
 
-           gfPlayer.Instance.sndITEMS.Play();
+           PhotonPController.Instance.sndITEMS.Play();
            Destroy(this.gameObject);
        }
    }

@@ -17,6 +17,7 @@ public class MenuController : MonoBehaviour
 		// "null" is the literal default when no name is saved.
 		playerName = PlayerPrefs.GetString ("playerName", "null");
 		txtName.text = playerName;
+		recordDAY.text = day.ToString();
 	}
 
 

@@ -26,6 +26,24 @@ public class PhotonPController : MonoBehaviour
 
 	public float health = 1;
 
+	/// <summary>
+	/// The local player's controller.
+	/// </summary>
+	public static PhotonPController Instance { get { return GameController.Instance.player.GetComponent<PhotonPController>(); } }
+
+	public AudioSource sndITEMS;
+	public int zombieNum;
+
+	public void UpdateAMMO()
+	{
+		GameController.Instance.UpdateAmmoText(AMMO_GUN, AMMO_PISTOL, AMMO_AUTO);
+	}
+
+	public void UpdGUI()
+	{
+		m_player.UpdateGUI();
+	}
+
 	void Start ()
 	{ 
 		m_PhotonView = GetComponent<PhotonView>();
@@ -261,6 +279,7 @@ public class PhotonPController : MonoBehaviour
 			}
 			else
 				m_PhotonView.RPC("BulletHit", PhotonTargets.All, hit.point, hit.normal);
+			hit.collider.gameObject.SendMessage("Damage", force, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

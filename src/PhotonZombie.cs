@@ -47,7 +47,7 @@ public class PhotonZombie : Photon.MonoBehaviour
 	{
 		if (Vector3.Distance(transform.position, player.position) > 50)
 		{
-			gfPlayer.Instance.zombieNum--;
+			PhotonPController.Instance.zombieNum--;
 			Destroy(gameObject);
 		}
 	}
@@ -96,7 +96,7 @@ public class PhotonZombie : Photon.MonoBehaviour
 			_attack += Time.deltaTime;
 			if ((_attack > 0.35f)&&(Vector3.Distance(transform.position, player.position) < 1.75f))
 			{
-				GameController.Instance.player.gameObject.SendMessage("Damage", 0.2f);
+				GameController.Instance.player.GetComponent<PhotonPController>().Damage(0.2f, 0);
 				_attack = 0;
 				Debug.Log("---");
 			}

@@ -70,11 +70,27 @@ public class Player : Photon.MonoBehaviour
 		}
 	}
 
+	// The player's own camera, off in the prefab.
+	void Activate()
+	{
+		transform.FindChild("camera").gameObject.SetActive(true);
+	}
+
 	public void UpdateGUI()
 	{
 		if (photonView.isMine)
 		{
 			GameController.Instance.UpdGUI(pcontroller.health, pcontroller.score);
+		}
+	}
+	[PunRPC]
+	void ScoreUpdate(int t)
+	{
+		if (photonView.isMine)
+		{
+			photonView.owner.AddScore(1);
+			pcontroller.score = photonView.owner.GetScore();
+			UpdateGUI();
 		}
 	}
 	[PunRPC]

@@ -226,12 +226,13 @@ public class JobTests
         var drops = GameObject.Find("AddAmmo").GetComponent<AddAmmo>().dropObj;
         for (int i = 0; i < 5; i++)
         {
+            Host.Frames(3 - Time.frameCount % 3); // the HUD's own refresh is not in the next frame
             pc.health = i == 0 ? 0.9f : 0.2f;
             Object.Instantiate(drops[i], pc.transform.position, Quaternion.identity);
-            Host.Frames(2);
-            Assert.Equal(i < 2 ? 1 : 0.2f, pc.health);
+            Host.Frames(1);
+            Assert.Equal((i < 2 ? 1 : 0.2f, i < 2 ? "HEALTH : 100" : "HEALTH : 20"), (pc.health, Text("Health")));
         }
-        Assert.Equal((10009, 10007, 10029, "9/10000", "HEALTH : 20"), (pc.AMMO_PISTOL, pc.AMMO_GUN, pc.AMMO_AUTO, Text("Ammo pistol"), Text("Health")));
+        Assert.Equal((10009, 10007, 10029, "9/10000"), (pc.AMMO_PISTOL, pc.AMMO_GUN, pc.AMMO_AUTO, Text("Ammo pistol")));
         Assert.Equal((true, 0), (pc.sndITEMS.isPlaying, AddAmmo.drops));
     }
 
@@ -244,7 +245,7 @@ public class JobTests
         var high = PhotonNetwork.InstantiateSceneObject("zombie", new Vector3(0, 5, 0), Quaternion.identity, 0, null);
         var remote = Join("zombie", new Vector3(0, 0, 30));
         Assert.Equal((true, false), (near.GetComponent<AudioSource>().isPlaying, remote.GetComponent<NavMeshAgent>().enabled));
-        while (pc.health == 1)
+        for (int i = 0; i < 2000 && pc.health == 1; i++)
             Host.Frames(1);
         Assert.Equal("HEALTH : 80", Text("Health"));
         Host.Frames(18);

@@ -164,13 +164,13 @@ public class JobTests
         Assert.Equal((true, true, "0100", 2), (bob.shot.isPlaying, bob.FIRES[1].activeSelf, Shown(bob.weapons), Anim(bob).GetInteger("Attack")));
     }
 
-    [Fact] // 9, god mode after respawn
+    [Fact] // 9, the health text truncates, god mode after respawn
     public void DamageFadesAndDeathRespawnsUnhurtable()
     {
         var pc = Online();
-        pc.Damage(0.3f, 0);
+        pc.Damage(0.003f, 0);
         Host.Frames(3);
-        Assert.Equal(("HEALTH : 70", true), (Text("Health"), GameController.Instance.damageImage.enabled));
+        Assert.Equal(("HEALTH : 99", true), (Text("Health"), GameController.Instance.damageImage.enabled));
         Host.Frames(50);
         Assert.False(GameController.Instance.damageImage.enabled);
         pc.transform.position = new Vector3(30, 0, 30);

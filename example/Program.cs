@@ -84,6 +84,7 @@ static void Show()
             Console.WriteLine(o.name + ": " + t.text);
     }
     Console.WriteLine("GUI: " + string.Join(" ", Host.Gui));
+    Console.WriteLine("Room: " + string.Join(" ", RoomServer.Objects.Select(o => PhotonView.Get(o).viewID)));
 }
 
 static void Inspect(GameObject o)

@@ -48,7 +48,7 @@ public class PhotonZombie : Photon.MonoBehaviour
 		if (Vector3.Distance(transform.position, player.position) > 50)
 		{
 			PhotonPController.Instance.zombieNum--;
-			Destroy(gameObject);
+			PhotonNetwork.Destroy(gameObject);
 		}
 	}
 	void UpdateZ()

@@ -22,7 +22,7 @@ public class Player : Photon.MonoBehaviour
 			isPlayer = true;
 			GameController.Instance.player = transform.gameObject;
 
-			string n = PlayerPrefs.GetString("playerName", "null");
+			string n = PlayerPrefs.GetString("playerName", "");
 			Debug.LogWarning(n);
 			if (n == string.Empty)
 			{

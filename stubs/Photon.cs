@@ -143,7 +143,10 @@ public static class PhotonNetwork
     public static void Destroy(GameObject targetGo)
     {
         if (PhotonView.Get(targetGo).isMine || isMasterClient)
+        {
             UnityEngine.Object.Destroy(targetGo);
+            spawned.Remove(targetGo);
+        }
         else
             Debug.LogError("Failed to network-remove " + targetGo.name + ": this client is neither its owner nor the master client.");
     }
@@ -152,6 +155,9 @@ public static class PhotonNetwork
 // The host side of the room: other players join and create their objects.
 public static class RoomServer
 {
+    // What the room holds: the other players see these.
+    public static IEnumerable<GameObject> Objects => PhotonNetwork.spawned;
+
     // The first player in opens the room and is its master client.
     public static PhotonPlayer Join(string name)
     {

@@ -251,6 +251,7 @@ public class JobTests
         Host.Frames(18);
         Assert.Equal(("HEALTH : 60", -1, 30f), (Text("Health"), pc.zombieNum, remote.transform.position.z));
         Assert.Empty(Host.Objects.Intersect(new[] { far, high }));
+        Assert.DoesNotContain(far, RoomServer.Objects);
     }
 
     [Fact] // 7 on a zombie, 16

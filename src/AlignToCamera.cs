@@ -5,7 +5,6 @@ public class AlignToCamera : MonoBehaviour {
 
     void Update()
     {
-        var prewAngles = transform.rotation.eulerAngles;
         transform.LookAt(Camera.main.transform.position);
         // Only the yaw is kept, turned 180 degrees so the front faces the camera and stays
         // upright.

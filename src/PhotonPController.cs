@@ -14,7 +14,7 @@ public class PhotonPController : MonoBehaviour
 	float _damageTime = 0;
 	Animator anim;
 
-	int currentWerponId = 1;
+	int currentWeaponId = 1;
 
 
 	public GameObject blood;
@@ -55,7 +55,7 @@ public class PhotonPController : MonoBehaviour
 
     public void SetWeaponId(int id)
 	{
-		currentWerponId = id;
+		currentWeaponId = id;
         for (int i = 0; i < weapons.Length; i++)
         {
             if (i == id-1)
@@ -187,7 +187,7 @@ public class PhotonPController : MonoBehaviour
 
 	void WeaponShot()
 	{
-		switch (currentWerponId)
+		switch (currentWeaponId)
 		{
 		case 1:
 			shot_axe.Play();
@@ -265,7 +265,7 @@ public class PhotonPController : MonoBehaviour
 	{
 		Vector3 r = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f));
 		r.Normalize();
-		m_PhotonView.RPC("Shoot", PhotonTargets.All, currentWerponId, m_PhotonView.viewID);
+		m_PhotonView.RPC("Shoot", PhotonTargets.All, currentWeaponId, m_PhotonView.viewID);
         Ray ray = Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 0));
 		ray.direction += r * Random.Range(0.0f, avr);
 		RaycastHit hit;
@@ -273,7 +273,7 @@ public class PhotonPController : MonoBehaviour
 		{
 			if (hit.collider.tag == "Bot")
 			{
-				PhotonView view = PhotonView.Get((hit.collider.gameObject));
+				PhotonView view = PhotonView.Get(hit.collider.gameObject);
                 m_PhotonView.RPC("DamageBot", PhotonTargets.All, force, view.viewID, m_PhotonView.viewID);
 				Instantiate(blood, hit.point, Quaternion.LookRotation(hit.normal));
 			}
@@ -397,18 +397,18 @@ public class PhotonPController : MonoBehaviour
 		Vector3 deltaPos = transform.position - m_LastPosition;
 		deltaPos = deltaPos / Time.deltaTime;
 		deltaPos = transform.InverseTransformVector(deltaPos);
-		float v2 = deltaPos.z;
+		float forwardSpeed = deltaPos.z;
 
-		if (Mathf.Abs(v2) < 0.1f)
+		if (Mathf.Abs(forwardSpeed) < 0.1f)
 		{
 			speed *= 0.9f;
 		}
 		else
 		{
-			speed += Time.deltaTime * 5.0f * Mathf.Sign(v2);
+			speed += Time.deltaTime * 5.0f * Mathf.Sign(forwardSpeed);
 			if (Mathf.Abs(speed) > 1f)
 			{
-				speed = Mathf.Sign(v2) * 1.0f;
+				speed = Mathf.Sign(forwardSpeed) * 1.0f;
 			}
 
 		}

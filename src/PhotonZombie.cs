@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class PhotonZombie : Photon.MonoBehaviour
 {
-	bool isPlayer = false;
+	bool isMine = false;
 
 	Vector3 rndPoint;
 	Animator anim;
@@ -19,13 +19,13 @@ public class PhotonZombie : Photon.MonoBehaviour
 	{
 		if (photonView.isMine)
 		{
-			isPlayer = true;
+			isMine = true;
 		}
 		StartSettings();
 	}
 	public void Update()
 	{
-		if (isPlayer)
+		if (isMine)
 			UpdateZ();
 	}
 
@@ -35,7 +35,7 @@ public class PhotonZombie : Photon.MonoBehaviour
 		state = 0;
 		anim = GetComponent<Animator>();
 		agent = GetComponent<NavMeshAgent>();
-		if (!isPlayer)
+		if (!isMine)
 			agent.enabled = false;
 
 		GetComponent<AudioSource>().clip = snd[Random.Range(0, snd.Length)];
@@ -143,8 +143,7 @@ public class PhotonZombie : Photon.MonoBehaviour
 	}
 	void FromTo(Transform t1, Transform t2, float force)
 	{
-		int q = t1.childCount;
-		for (int i = 0; i < q; i++)
+		for (int i = 0; i < t1.childCount; i++)
 		{
 			t2.GetChild(i).position = t1.GetChild(i).position;
 			t2.GetChild(i).rotation = t1.GetChild(i).rotation;

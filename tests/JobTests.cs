@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts from a freshly loaded scene of the example; numbers are PROJECT.md's jobs.
+// Each test starts from a freshly loaded scene of the example.
 public class JobTests
 {
     static JobTests() => Scenes.Register();
@@ -44,7 +44,7 @@ public class JobTests
         Host.Frames(1);
     }
 
-    [Fact] // 1
+    [Fact]
     public void MenuShowsSavedNameAndDaysThenLoadsOnlineWithTypedName()
     {
         Start("menu");
@@ -58,7 +58,7 @@ public class JobTests
         Assert.NotNull(GameController.Instance);
     }
 
-    [Fact] // 2, no ad when not ready
+    [Fact] // also: no ad when not ready
     public void LobbyAdShowsAfterOneSecondWhenReady()
     {
         Start("menu");
@@ -72,7 +72,7 @@ public class JobTests
         Assert.Equal(0, Logged("Ad shown"));
     }
 
-    [Fact] // 3
+    [Fact]
     public void JoiningShowsWaitPanelThenPlacesPlayerAtRespawn()
     {
         Start("online");
@@ -84,7 +84,7 @@ public class JobTests
         Assert.Equal(0, Logged("Error"));
     }
 
-    [Fact] // 4, and the generated name
+    [Fact] // and the generated name
     public void LocalAndRemotePlayersAreSetUp()
     {
         var pc = Online();
@@ -101,7 +101,7 @@ public class JobTests
         Assert.Matches("^USER[0-9]+_English$", PhotonNetwork.player.name);
     }
 
-    [Fact] // 5
+    [Fact]
     public void OnlyTheChosenWeaponIsShown()
     {
         var pc = Online();
@@ -113,7 +113,7 @@ public class JobTests
         Assert.Equal("0001", Shown(pc.weapons));
     }
 
-    [Fact] // 6
+    [Fact]
     public void ShootingSpendsAmmoAtTheWeaponsRate()
     {
         var pc = Online();
@@ -133,7 +133,7 @@ public class JobTests
         Assert.Equal((9998, 2 + 5), (pc.AMMO_GUN, All("decal(Clone)").Length));
     }
 
-    [Fact] // 7, a kill scores only at 0, effects within 100 units
+    [Fact] // also: a kill scores only at 0, effects within 100 units
     public void HitsDamageBotsScoreKillsAndMarkWalls()
     {
         var pc = Online();
@@ -154,7 +154,7 @@ public class JobTests
         Assert.Equal((1, 1), (All("hitSmoke(Clone)").Length, All("decal(Clone)").Length));
     }
 
-    [Fact] // 8
+    [Fact]
     public void RemoteShotPlaysOnThatCopy()
     {
         Online();
@@ -164,7 +164,7 @@ public class JobTests
         Assert.Equal((true, true, "0100", 2), (bob.shot.isPlaying, bob.FIRES[1].activeSelf, Shown(bob.weapons), Anim(bob).GetInteger("Attack")));
     }
 
-    [Fact] // 9, the health text truncates, god mode after respawn
+    [Fact] // also: the health text truncates, god mode after respawn
     public void DamageFadesAndDeathRespawnsUnhurtable()
     {
         var pc = Online();
@@ -182,7 +182,7 @@ public class JobTests
         Assert.Equal(0.5f, pc.health);
     }
 
-    [Fact] // 10, 11
+    [Fact]
     public void ScoreboardAndAddScoreToPlayer()
     {
         var pc = Online();
@@ -194,7 +194,7 @@ public class JobTests
         Assert.Equal("Bob 0 Ann 1  ", string.Join(" ", Enumerable.Range(0, 3).Select(i => Text("Name " + i) + " " + Text("Kills " + i))) + Text("Name 3"));
     }
 
-    [Fact] // 12
+    [Fact]
     public void PauseShowsPanelAndAdThenExitQuits()
     {
         Online();
@@ -204,7 +204,7 @@ public class JobTests
         Assert.True(Host.Quit);
     }
 
-    [Fact] // 13: every 3 s, up to 25, more than 40 units away
+    [Fact] // every 3 s, up to 25, more than 40 units away
     public void PickupsSpawnFarFromThePlayerUpToTheCap()
     {
         var pc = Online();
@@ -219,7 +219,7 @@ public class JobTests
         Assert.Equal(1, AddAmmo.drops);
     }
 
-    [Fact] // 14
+    [Fact]
     public void PickupsHealAndFillAmmo()
     {
         var pc = Online();
@@ -236,7 +236,7 @@ public class JobTests
         Assert.Equal((true, 0), (pc.sndITEMS.isPlaying, AddAmmo.drops));
     }
 
-    [Fact] // 15
+    [Fact]
     public void ZombieChasesAndHitsOrIsRemoved()
     {
         var pc = Online();
@@ -254,7 +254,7 @@ public class JobTests
         Assert.DoesNotContain(far, RoomServer.Objects);
     }
 
-    [Fact] // 7 on a zombie, 16
+    [Fact]
     public void ShotZombieLeavesItsDollPushedAway()
     {
         var pc = Online();
@@ -270,7 +270,7 @@ public class JobTests
         Assert.True(doll.GetChild(1).GetComponent<Rigidbody>().velocity.z > 0);
     }
 
-    [Fact] // 17, the focus quit only after 160 s
+    [Fact] // also: the focus quit only after 160 s
     public void GameAdsAndTheFocusQuit()
     {
         Online();
@@ -283,7 +283,7 @@ public class JobTests
         Assert.True(Host.Quit);
     }
 
-    [Fact] // 18
+    [Fact]
     public void SpeedFollowsForwardMovement()
     {
         var pc = Online();
@@ -298,7 +298,7 @@ public class JobTests
         Assert.Equal(-0.27f, Anim(pc).GetFloat("Speed"), 3);
     }
 
-    [Fact] // 19
+    [Fact]
     public void NameLabelTurnsToTheCameraByYawOnly()
     {
         Online();
@@ -310,7 +310,7 @@ public class JobTests
         Assert.Equal(0, label.rotation.eulerAngles.x, 3);
     }
 
-    [Fact] // 20, 27
+    [Fact]
     public void ClickingCoinLogsAndClickingSignHidesIt()
     {
         Online();
@@ -321,7 +321,7 @@ public class JobTests
         Assert.Equal((1, "0"), (Logged("+++"), Shown(All("Sign"))));
     }
 
-    [Fact] // 21
+    [Fact]
     public void DemoGuiShowsStateAndConnectOrDisconnect()
     {
         Start("online");
@@ -337,7 +337,7 @@ public class JobTests
         Assert.Empty(Host.Gui);
     }
 
-    [Fact] // 22
+    [Fact]
     public void MasterCreatesSixBoxes()
     {
         Online();
@@ -345,7 +345,7 @@ public class JobTests
             string.Concat(All("Physics Box(Clone)").Select(b => b.transform.position.ToString())));
     }
 
-    [Fact] // 23, not joined: nothing
+    [Fact] // also: nothing when not joined
     public void InstantiateCubeMakesOwnOrSceneBoxes()
     {
         Start("online");
@@ -361,7 +361,7 @@ public class JobTests
         Assert.Equal((5f, 0), (scene.transform.position.y - InputToEvent.inputHitPos.y, PhotonView.Get(scene).ownerId));
     }
 
-    [Fact] // 24
+    [Fact]
     public void OwnerDragsBoxes()
     {
         Online();
@@ -374,7 +374,7 @@ public class JobTests
         Assert.Equal((start + new Vector3(0.1f, 0, 0.05f)).ToString(), box.position.ToString());
     }
 
-    [Fact] // 25, 26, 28, 29
+    [Fact]
     public void BoxesOwnershipColourPhysicsAndDestroy()
     {
         var pc = Online();
@@ -393,7 +393,7 @@ public class JobTests
         Assert.DoesNotContain(box, Host.Objects);
     }
 
-    [Fact] // 29, refused when neither owner nor master
+    [Fact] // refused when neither owner nor master
     public void NetworkDestroyRefusedForOthersViewWhenNotMaster()
     {
         Start("online");

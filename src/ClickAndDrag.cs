@@ -3,7 +3,7 @@ using UnityEngine;
 public class ClickAndDrag : Photon.MonoBehaviour
 {
     bool following = false;
-    Vector3 camOnPress;
+    Vector3 positionOnPress;
 
     float factor = -0.1f;
 
@@ -15,19 +15,19 @@ public class ClickAndDrag : Photon.MonoBehaviour
             return;
         }
 
-        InputToEvent etoc = Camera.main.GetComponent<InputToEvent>();
+        InputToEvent inputToEvent = Camera.main.GetComponent<InputToEvent>();
 
-        if (etoc == null)
+        if (inputToEvent == null)
         {
             return;
         }
 
         if (!following)
         {
-            if (etoc.Dragging)
+            if (inputToEvent.Dragging)
             {
-                // camOnPress holds the object's position when the drag starts.
-                camOnPress = transform.position;
+                // positionOnPress holds the object's position when the drag starts.
+                positionOnPress = transform.position;
                 following = true;
             }
             else
@@ -35,18 +35,18 @@ public class ClickAndDrag : Photon.MonoBehaviour
                 return;
             }
         }
-        else if (etoc.Dragging)
+        else if (inputToEvent.Dragging)
         {
             // A negative factor makes the target start + drag * 0.1, with drag y on world z.
             // Example: drag (100, 50) gives start + (10, 0, 5).
-            Vector3 p2 = camOnPress - new Vector3(etoc.DragVector.x, 0, etoc.DragVector.y) * factor;
+            Vector3 target = positionOnPress - new Vector3(inputToEvent.DragVector.x, 0, inputToEvent.DragVector.y) * factor;
             // The object eases toward the target each frame instead of jumping.
-            transform.position = Vector3.Lerp(transform.position, p2, Time.deltaTime * 0.5f);
+            transform.position = Vector3.Lerp(transform.position, target, Time.deltaTime * 0.5f);
         }
         else
         {
             // stop
-            camOnPress = Vector3.zero;
+            positionOnPress = Vector3.zero;
             following = false;
         }
     }
